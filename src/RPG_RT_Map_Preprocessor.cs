@@ -29,7 +29,7 @@ namespace Parser
                     {
                         if (rtInner2.Name == "MapInfo")
                         {
-                            if (rtInner2.Attributes[0] != null)
+                            if (rtInner2.Attributes.Count > 0)
                             {
                                 // Takes the first attribute as the map ID whatever its name, so
                                 // the export must list the ID attribute first.

@@ -15,6 +15,7 @@ namespace Parser.Tests
             + "<MapInfo id=\"0007\"><name>Sea</name><parent_map>1</parent_map><type>2</type>"
             + "<area_rect><Rect><l>2</l><t>3</t><r>10</r><b>8</b></Rect></area_rect></MapInfo>"
             + "<MapInfo id=\"0003\"><name>Town</name><parent_map>1</parent_map><type>1</type></MapInfo>"
+            + "<MapInfo><name>NoId</name><type>2</type></MapInfo>"
             + "<MapInfo id=\"0004\"><name>Market</name><parent_map>3</parent_map><type>2</type>"
             + "<area_rect><Rect><l>0</l><t>0</t><r>5</r><b>4</b></Rect></area_rect></MapInfo>"
             + "<MapInfo id=\"0002\"><name>Lake</name><parent_map>1</parent_map><type>2</type></MapInfo>"
