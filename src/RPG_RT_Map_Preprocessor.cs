@@ -10,8 +10,7 @@ namespace Parser
         static void Main(string[] args)
         {
             ArrayList areas = new ArrayList();
-            // Indexed directly by parent map ID, so only IDs 0 to 998 fit; a larger ID throws
-            // IndexOutOfRangeException when the area is grouped.
+            // Indexed directly by parent map ID; grown when an area's parent ID does not fit.
             Map[] maps = new Map[999];
             
             XmlDocument xmlDoc = new XmlDocument(); // Create an XML document object
@@ -106,6 +105,8 @@ namespace Parser
                 if (ar.isArea)
                 {
                     int mapParentID = ar.mapParentID;
+                    if (mapParentID >= maps.Length)
+                        Array.Resize(ref maps, mapParentID + 1);
                     // A Map is created only for parents that own at least one area, so maps
                     // without areas get no output file.
                     if (maps[mapParentID] == null)

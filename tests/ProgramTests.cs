@@ -19,6 +19,7 @@ namespace Parser.Tests
             + "<MapInfo id=\"0004\"><name>Market</name><parent_map>3</parent_map><type>2</type>"
             + "<area_rect><Rect><l>0</l><t>0</t><r>5</r><b>4</b></Rect></area_rect></MapInfo>"
             + "<MapInfo id=\"0002\"><name>Lake</name><parent_map>1</parent_map><type>2</type></MapInfo>"
+            + "<MapInfo id=\"0005\"><name>Cave</name><parent_map>1000</parent_map><type>2</type></MapInfo>"
             + "</maps></TreeMap></MapTree>";
 
         static string Run(string export, bool withAreasFolder)
@@ -45,9 +46,10 @@ namespace Parser.Tests
         {
             string areas = Path.Combine(Run(Export, true), "Text", "areas");
 
-            Assert.Equal(new[] { "map1.txt", "map3.txt" }, Directory.GetFiles(areas).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Equal(new[] { "map1.txt", "map1000.txt", "map3.txt" }, Directory.GetFiles(areas).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal("Sea;2;3;10;8\nLake;0;0;0;0\n", File.ReadAllText(Path.Combine(areas, "map1.txt")));
             Assert.Equal("Market;0;0;5;4\n", File.ReadAllText(Path.Combine(areas, "map3.txt")));
+            Assert.Equal("Cave;0;0;0;0\n", File.ReadAllText(Path.Combine(areas, "map1000.txt")));
         }
 
         [Fact]
