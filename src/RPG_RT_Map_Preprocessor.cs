@@ -39,10 +39,10 @@ namespace Parser
                                 {
                                     if (rtInfo.Name == "type")
                                     {
-                                        int isArea = Int32.Parse(rtInfo.InnerText);
+                                        int type = Int32.Parse(rtInfo.InnerText);
                                         // Only type 2 marks an area; other entries are still
                                         // collected but skipped when grouping.
-                                        if (isArea == 2)
+                                        if (type == 2)
                                             area.isArea = true;
                                     }
                                     if (rtInfo.Name == "name")
