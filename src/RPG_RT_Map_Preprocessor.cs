@@ -112,14 +112,9 @@ namespace Parser
                     if (maps[mapParentID] == null)
                         maps[mapParentID] = new Map(mapParentID);
                     Map map = maps[mapParentID];
-                    string name = ar.name;
-                    int startX = ar.startX;
-                    int startY = ar.startY;
-                    int endX = ar.endX;
-                    int endY = ar.endY;
                     // Each line is "name;left;top;right;bottom", e.g. "Forest;2;3;10;8". A name
                     // containing ';' or a newline would break this format.
-                    map.data += name + ";" + startX + ";" + startY + ";" + endX + ";" + endY + "\n";
+                    map.data += ar.name + ";" + ar.startX + ";" + ar.startY + ";" + ar.endX + ";" + ar.endY + "\n";
                 }
             }
 
@@ -128,11 +123,9 @@ namespace Parser
             {
                 if (f != null)
                 {
-                    string file = f.data;
-                    int id = f.id;
                     // The Text/areas directory must already exist; WriteAllText does not create it
                     // and overwrites any existing file.
-                    File.WriteAllText("Text/areas/map" + id + ".txt", file, System.Text.Encoding.UTF8);
+                    File.WriteAllText("Text/areas/map" + f.id + ".txt", f.data, System.Text.Encoding.UTF8);
                 }
             }
         }
